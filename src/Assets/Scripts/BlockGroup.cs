@@ -3,7 +3,7 @@ using System.Collections;
 
 public class BlockGroup : MonoBehaviour
 {
-	public BlockGroupType m_type;
+	public TGBlockGroupTypes m_type;
 	public Vector3 m_solutionPosition;
 	public Vector3 m_initialPosition;
 

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The display of an incoming game invitation.
+public class IncomingGameRequestDisplayController : MonoBehaviour
+{
+	public TextMesh m_name;
+}

@@ -1,0 +1,4 @@
+public enum TGPlusOneButtonPosition
+{
+	TOP_LEFT
+}
