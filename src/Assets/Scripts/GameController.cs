@@ -1247,6 +1247,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 						m_CurrentLevel++;
 						
 						PlayerPrefs.SetInt("selectedlevel", m_CurrentLevel);
+						PlayerPrefs.SetInt("testinglevels", m_TestingLevel);
 						PlayerPrefs.Flush();
 				
 						Application.LoadLevel("GamePlay");
