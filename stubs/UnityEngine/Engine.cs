@@ -151,7 +151,7 @@ namespace UnityEngine
 					{
 						object value = field.GetValue(pair.Key);
 						if (value is ICollection && !(value is Array))
-							continue;
+							continue; // Unity doesn't serialize an ArrayList: each copy keeps its own
 						if (value is Object && copies.ContainsKey((Object)value))
 							value = copies[(Object)value];
 						field.SetValue(pair.Value, value);
