@@ -31,6 +31,16 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
+	public void J1_J8_WhereTheLocaleWritesDecimalCommasTheLevelFileStillLoadsAndIsSavedWithPoints()
+	{
+		UseDecimalComma();
+		Play();
+		AssertAt(-2.9f, 0.3f, "BlockGroup_1");
+		AssertAt(0, -1.9f, "BlockGroup_4");
+		Assert.Contains(":blockgroup:_9_0_-1.9_-1_0_-1.9_-1", ((LevelInfo)Host.s_controller).GetAsString());
+	}
+
+	[Fact]
 	public void J2_AReleasedGroupSnapsToTheCellUnderIt()
 	{
 		Play();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,7 @@ public abstract class SceneTest : IDisposable
 {
 	protected StringWriter m_output = new StringWriter();
 	TextWriter m_console = Console.Out;
+	CultureInfo m_culture = CultureInfo.CurrentCulture;
 
 	protected SceneTest()
 	{
@@ -25,6 +27,16 @@ public abstract class SceneTest : IDisposable
 	public void Dispose()
 	{
 		Console.SetOut(m_console);
+		CultureInfo.CurrentCulture = m_culture;
+	}
+
+	// As on a device whose locale writes 1.234,5.
+	protected static void UseDecimalComma()
+	{
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 	}
 
 	protected static void Start(string scene, params string[] settings)

@@ -4,6 +4,7 @@ using UnityEngine;
 using System.IO;
 using System.Text;
 using System;
+using System.Globalization;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 public class GameController : MonoBehaviour , LevelInfo {
@@ -1780,7 +1781,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 		foreach(GameObject blockGroup in blockGroups){
 			BlockGroup bg = blockGroup.GetComponent<BlockGroup>();
 			
-			string str = ":blockgroup:_" + (int)bg.m_type +"_" + bg.m_solutionPosition.x + "_" + bg.m_solutionPosition.y + "_" + bg.m_solutionPosition.z + "_"+ blockGroup.transform.position.x + "_" + blockGroup.transform.position.y + "_" + blockGroup.transform.position.z;	
+			string str = ":blockgroup:_" + (int)bg.m_type +"_" + bg.m_solutionPosition.x.ToString(CultureInfo.InvariantCulture) + "_" + bg.m_solutionPosition.y.ToString(CultureInfo.InvariantCulture) + "_" + bg.m_solutionPosition.z.ToString(CultureInfo.InvariantCulture) + "_"+ blockGroup.transform.position.x.ToString(CultureInfo.InvariantCulture) + "_" + blockGroup.transform.position.y.ToString(CultureInfo.InvariantCulture) + "_" + blockGroup.transform.position.z.ToString(CultureInfo.InvariantCulture);	
 			levelStr +=str; 
 		}
 		
@@ -1851,15 +1852,15 @@ public class GameController : MonoBehaviour , LevelInfo {
 			
 			//Solution position
 			Vector3 solutionPos = Vector3.zero;
-			solutionPos.x = (float)Convert.ToDouble(parameters[1]);
-			solutionPos.y = (float)Convert.ToDouble(parameters[2]);
-			solutionPos.z = (float)Convert.ToDouble(parameters[3]);
+			solutionPos.x = (float)Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
+			solutionPos.y = (float)Convert.ToDouble(parameters[2], CultureInfo.InvariantCulture);
+			solutionPos.z = (float)Convert.ToDouble(parameters[3], CultureInfo.InvariantCulture);
 			
 			//Initial position
 			Vector3 initialPos = Vector3.zero;
-			initialPos.x = (float)Convert.ToDouble(parameters[4]);
-			initialPos.y = (float)Convert.ToDouble(parameters[5]);
-			initialPos.z = (float)Convert.ToDouble(parameters[6]);
+			initialPos.x = (float)Convert.ToDouble(parameters[4], CultureInfo.InvariantCulture);
+			initialPos.y = (float)Convert.ToDouble(parameters[5], CultureInfo.InvariantCulture);
+			initialPos.z = (float)Convert.ToDouble(parameters[6], CultureInfo.InvariantCulture);
 			
 			indx++;
 			

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using PreviewLabs;
 
 public class MultiPlayerMessages {
@@ -27,7 +28,7 @@ public class MultiPlayerMessages {
 	}
 
     public static string GetGameCompletedMessage(int gamePingNumber, float secondsTaken) {
-		return "" + (int)MessageType.kGameCompletedMessage + "::" + gamePingNumber + "::" + secondsTaken;
+		return "" + (int)MessageType.kGameCompletedMessage + "::" + gamePingNumber + "::" + secondsTaken.ToString(CultureInfo.InvariantCulture);
 	}
 
     public static string GetGameProgressStatusMessage(int gamePingNumber, int progress) {
@@ -81,7 +82,7 @@ public class MultiPlayerMessages {
 				
 				if (splitStrings.Length == 3) {
 					int gamePingNumber = Convert.ToInt32(splitStrings[1]);
-					float secondsTaken = (float)Convert.ToDouble(splitStrings[2]);	
+					float secondsTaken = (float)Convert.ToDouble(splitStrings[2], CultureInfo.InvariantCulture);	
 					gameController.OnMultiPlayerGameCompletedMessage(gamePingNumber, secondsTaken);
 				}
 				
