@@ -20,15 +20,4 @@ public class MultiPlayerMessagesTest : SceneTest
 		MultiPlayerMessages.ParseMessage(MultiPlayerMessages.GetGameCompletedMessage(1, 42.5f), game);
 		Assert.Equal(42.5f, PlayerPrefs.GetFloat("OpponentDuration"));
 	}
-
-	// The opponent's device may use another locale: the time goes with a decimal point both ways.
-	[Fact]
-	public void J11_J16_TheTimeTakenIsSentAndReadWithADecimalPointWhateverTheLocale()
-	{
-		UseDecimalComma();
-		Start("GamePlay", "MultiPlayerGame=true", "MultiPlayerRoomId=room");
-		Assert.Equal("3::1::42.5", MultiPlayerMessages.GetGameCompletedMessage(1, 42.5f));
-		MultiPlayerMessages.ParseMessage("3::1::42.5", (GameController)Host.s_controller);
-		Assert.Equal(42.5f, PlayerPrefs.GetFloat("OpponentDuration"));
-	}
 }

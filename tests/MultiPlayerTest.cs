@@ -117,6 +117,18 @@ public class MultiPlayerTest : SceneTest
 		Assert.False(Opened("FreeHintsEarnedScreen"));
 	}
 
+	// The opponent's device may use another locale: the time goes with a decimal point both ways.
+	[Fact]
+	public void J11_WhereTheLocaleWritesDecimalCommasTheTimeGoesWithAPointAndTheShorterOneStillWins()
+	{
+		UseDecimalComma();
+		StartMultiPlayer();
+		PlayToTheEnd(1);
+		Assert.Matches("^3::1::[0-9.]+$", Sent.Single(m => m.StartsWith("3::1::")));
+		Receive("3::1::0.5");
+		Assert.Equal("Lost", Text("Completed"));
+	}
+
 	[Theory]
 	[InlineData("OnTGGPGRoomPeerStatusLeft", "p2", false, "Left Game")]
 	[InlineData("OnTGGPGRoomStatusDisconnected", "room1", false, "Network Disconnected")]

@@ -55,7 +55,7 @@ public abstract class SceneTest : IDisposable
 
 	protected static string Pixels(float x, float y)
 	{
-		return (x * 100 + 320) + " " + (y * 100 + 480);
+		return string.Format(CultureInfo.InvariantCulture, "{0} {1}", x * 100 + 320, y * 100 + 480);
 	}
 
 	// Drags a group by its origin block to the world point.
