@@ -17,7 +17,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J1_TheGroupsFlyInFromTheLeftToTheirTrayPlacesOverTheCellsUnderTheSolution()
+	public void TheGroupsFlyInFromTheLeftToTheirTrayPlacesOverTheCellsUnderTheSolution()
 	{
 		Start("GamePlay", "LevelsPack=1", "selectedlevel=1");
 		Assert.True(Position("BlockGroup_2").x < -9);
@@ -31,7 +31,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J1_J8_WhereTheLocaleWritesDecimalCommasTheLevelFileStillLoadsAndIsSavedWithPoints()
+	public void WhereTheLocaleWritesDecimalCommasTheLevelFileStillLoadsAndIsSavedWithPoints()
 	{
 		UseDecimalComma();
 		Play();
@@ -41,7 +41,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J2_AReleasedGroupSnapsToTheCellUnderIt()
+	public void AReleasedGroupSnapsToTheCellUnderIt()
 	{
 		Play();
 		Drag("BlockGroup_1", 0.1f, -2.8f);
@@ -49,7 +49,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J2_AGroupGoesBackAboveTheTrayOffScreenOffTheBoardPartlyOffItOrOverAnotherAndStaysInTheTray()
+	public void AGroupGoesBackAboveTheTrayOffScreenOffTheBoardPartlyOffItOrOverAnotherAndStaysInTheTray()
 	{
 		Play();
 		Drag("BlockGroup_3", 0, -2.86f);
@@ -65,7 +65,7 @@ public class GamePlayTest : SceneTest
 	[Theory]
 	[InlineData(0, 1, true)]
 	[InlineData(2, 2, false)]
-	public void J3_TheReadmeExampleCompletesPack1Level1AndSavesTheHighestLevelCompleted(int before, int after, bool unlocked)
+	public void TheReadmeExampleCompletesPack1Level1AndSavesTheHighestLevelCompleted(int before, int after, bool unlocked)
 	{
 		Start("GamePlay", "LevelsPack=1", "selectedlevel=1", "LevelsCompletedInPack1=" + before);
 		Run(File.ReadAllLines("solve-pack1-level1.txt"));
@@ -76,7 +76,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J4_AHintMovesATrayGroupOntoItsSolutionSendsBackTheGroupThereAndSpendsOne()
+	public void AHintMovesATrayGroupOntoItsSolutionSendsBackTheGroupThereAndSpendsOne()
 	{
 		Play("hints=1");
 		Drag("BlockGroup_3", 0, -2.86f);
@@ -89,7 +89,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J4_WithNoHintsLeftNothingMoves()
+	public void WithNoHintsLeftNothingMoves()
 	{
 		Play("hints=0");
 		Press("HintButton");
@@ -99,7 +99,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J5_ResetSendsEveryGroupBackToTheTray()
+	public void ResetSendsEveryGroupBackToTheTray()
 	{
 		Play();
 		Drag("BlockGroup_1", 0, -2.86f);
@@ -111,7 +111,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J6_PauseStopsInputUntilContinuedAndEscapeOpensTheRatingScreen()
+	public void PauseStopsInputUntilContinuedAndEscapeOpensTheRatingScreen()
 	{
 		Play();
 		Press("PauseButton");
@@ -126,7 +126,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J6_TheHelpScreenOpensOnce()
+	public void TheHelpScreenOpensOnce()
 	{
 		Start("GamePlay", "ShowHelp=1");
 		Assert.True(Opened("HelpScreen"));
@@ -135,7 +135,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J7_LoadLevelButtonOpensTheNextTestingLevel()
+	public void LoadLevelButtonOpensTheNextTestingLevel()
 	{
 		Play("m_bLevelTesting=true", "testinglevels=1");
 		Press("LoadLevelButton");
@@ -146,7 +146,7 @@ public class GamePlayTest : SceneTest
 
 	// The creator's level, saved as a level file, loads with every group at its solution over the cells under it.
 	[Fact]
-	public void J8_TheCreatorFillsTheBoardWithoutOverlapsAndLoadLevelReadsBackItsString()
+	public void TheCreatorFillsTheBoardWithoutOverlapsAndLoadLevelReadsBackItsString()
 	{
 		Play("m_bCreateLevel=true", "m_nShapesForLevel=5");
 		HashSet<string> cells = new HashSet<string>();
@@ -177,7 +177,7 @@ public class GamePlayTest : SceneTest
 	}
 
 	[Fact]
-	public void J9_TheSoundPreferenceGatesTheClipsAndTheMusicAndQuitEndsTheSessionLog()
+	public void TheSoundPreferenceGatesTheClipsAndTheMusicAndQuitEndsTheSessionLog()
 	{
 		Start("GamePlay", "SoundEnabled=false");
 		Press("PauseButton");

@@ -38,7 +38,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J10_ThePingsAreAnsweredAndTheHigherNumberPicksTheLevelAndSendsTheStart()
+	public void ThePingsAreAnsweredAndTheHigherNumberPicksTheLevelAndSendsTheStart()
 	{
 		StartMultiPlayer();
 		Run("wait 2");
@@ -57,7 +57,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J10_TheLowerNumberLoadsTheLevelOfTheStartMessageForItsOwnGameOnly()
+	public void TheLowerNumberLoadsTheLevelOfTheStartMessageForItsOwnGameOnly()
 	{
 		StartMultiPlayer();
 		Receive("1::1::1001");
@@ -70,7 +70,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J10_NoPingFor10SecondsOpensTheConnectionProblemScreen()
+	public void NoPingFor10SecondsOpensTheConnectionProblemScreen()
 	{
 		StartMultiPlayer();
 		Run("wait 9");
@@ -83,7 +83,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J11_CompletingSendsTheTimeAndALongerOpponentTimeInMinutesWinsAHintAndTheFirstAchievement()
+	public void CompletingSendsTheTimeAndALongerOpponentTimeInMinutesWinsAHintAndTheFirstAchievement()
 	{
 		StartMultiPlayer();
 		PlayToTheEnd(1);
@@ -103,7 +103,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J11_AShorterOpponentTimeLosesAndCountsNoWinAndATimeForAnotherGameIsIgnored()
+	public void AShorterOpponentTimeLosesAndCountsNoWinAndATimeForAnotherGameIsIgnored()
 	{
 		StartMultiPlayer("Wins=4");
 		PlayToTheEnd(1);
@@ -119,7 +119,7 @@ public class MultiPlayerTest : SceneTest
 
 	// The opponent's device may use another locale: the time goes with a decimal point both ways.
 	[Fact]
-	public void J11_WhereTheLocaleWritesDecimalCommasTheTimeGoesWithAPointAndTheShorterOneStillWins()
+	public void WhereTheLocaleWritesDecimalCommasTheTimeGoesWithAPointAndTheShorterOneStillWins()
 	{
 		UseDecimalComma();
 		StartMultiPlayer();
@@ -133,7 +133,7 @@ public class MultiPlayerTest : SceneTest
 	[InlineData("OnTGGPGRoomPeerStatusLeft", "p2", false, "Left Game")]
 	[InlineData("OnTGGPGRoomStatusDisconnected", "room1", false, "Network Disconnected")]
 	[InlineData("OnTGGPGRoomPeerStatusDisconnected", "p2", true, null)]
-	public void J12_AnOpponentGoneWhileWaitingOpensTheConnectionProblemScreen(string callback, string value, bool bPlaying, string shown)
+	public void AnOpponentGoneWhileWaitingOpensTheConnectionProblemScreen(string callback, string value, bool bPlaying, string shown)
 	{
 		StartMultiPlayer();
 		if (bPlaying)
@@ -145,7 +145,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J13_TheLevelCompletedScreensButtons()
+	public void TheLevelCompletedScreensButtons()
 	{
 		StartMultiPlayer();
 		PlayToTheEnd(1);
@@ -175,7 +175,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J13_TheConnectionProblemScreensButtons()
+	public void TheConnectionProblemScreensButtons()
 	{
 		StartMultiPlayer("selectedlevel=2");
 		Run("send OnTGGPGRoomPeerStatusLeft p2");
@@ -203,7 +203,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J14_AnInvitationShowsTheInvitersNameForEightSecondsAndAcceptingItLeavesTheGame()
+	public void AnInvitationShowsTheInvitersNameForEightSecondsAndAcceptingItLeavesTheGame()
 	{
 		StartMultiPlayer();
 		Run("send OnTGGPGGotInvitation Alice");
@@ -219,7 +219,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J14_OnThePackScreenACancelHidesTheInvitationAndAcceptingTakesTheNewInvite()
+	public void OnThePackScreenACancelHidesTheInvitationAndAcceptingTakesTheNewInvite()
 	{
 		Start("PackageLevel");
 		Run("send OnTGGPGGotInvitation Carol");
@@ -236,7 +236,7 @@ public class MultiPlayerTest : SceneTest
 	[InlineData("HardButton", 3)]
 	[InlineData("AdvancedButton", 4)]
 	[InlineData("OutOfBoxButton", 5)]
-	public void J15_APackButtonSavesThePackAndOpensLevelSelection(string button, int pack)
+	public void APackButtonSavesThePackAndOpensLevelSelection(string button, int pack)
 	{
 		Start("PackageLevel");
 		Assert.False(Press(button));
@@ -245,7 +245,7 @@ public class MultiPlayerTest : SceneTest
 	}
 
 	[Fact]
-	public void J15_BackOrEscapeOpensTheMenuAndAConnectedRoomStartsAMultiPlayerGame()
+	public void BackOrEscapeOpensTheMenuAndAConnectedRoomStartsAMultiPlayerGame()
 	{
 		Start("PackageLevel");
 		Assert.False(Run("key Escape"));
