@@ -470,8 +470,8 @@ public class GameController : MonoBehaviour , LevelInfo {
 		{
 			GameObject blockGroup = (GameObject) m_BlockGrpToBePlaced[i];
 			
-			if((int)blockGroup.GetComponent<BlockGroup>().m_type >= (int)TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_START && 
-			   (int)blockGroup.GetComponent<BlockGroup>().m_type <= (int)TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_END){
+			if(blockGroup.GetComponent<BlockGroup>().m_type >= TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_START && 
+			   blockGroup.GetComponent<BlockGroup>().m_type <= TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_END){
 			
 				specials.Add(blockGroup);
 			}
@@ -1046,8 +1046,8 @@ public class GameController : MonoBehaviour , LevelInfo {
 						}
 						
 						Debug.Log("blockGroup.GetComponent<BlockGroup>().m_type.................   : " + blockGroup.GetComponent<BlockGroup>().m_type);
-						if((int)blockGroup.GetComponent<BlockGroup>().m_type >= (int)TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_START && 
-						   (int)blockGroup.GetComponent<BlockGroup>().m_type <= (int)TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_END
+						if(blockGroup.GetComponent<BlockGroup>().m_type >= TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_START && 
+						   blockGroup.GetComponent<BlockGroup>().m_type <= TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_END
 						   &&
 						   !blockGroup.GetComponent<BlockGroup>().m_bMoveable
 						  ){
@@ -1083,8 +1083,8 @@ public class GameController : MonoBehaviour , LevelInfo {
 								break;
 							}
 							
-							if((int)blockGroup.GetComponent<BlockGroup>().m_type >= (int)TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_START && 
-							   (int)blockGroup.GetComponent<BlockGroup>().m_type <= (int)TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_END
+							if(blockGroup.GetComponent<BlockGroup>().m_type >= TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_START && 
+							   blockGroup.GetComponent<BlockGroup>().m_type <= TGBlockGroupTypes.BLOCKGROUP_MOVEABLE_END
 							  &&
 							   !blockGroup.GetComponent<BlockGroup>().m_bMoveable
 							  ){
@@ -1412,8 +1412,6 @@ public class GameController : MonoBehaviour , LevelInfo {
 						
 							for(int i = 0; i < blocks.Length && !bCheckBlockCollision; i++){
 							
-								bool bIsPartCollided = false;
-							
 								GameObject block = blocks[i].gameObject;
 							
 								if(block.tag == "Block"){
@@ -1647,7 +1645,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 			{
 				step += 0.1f;
 				
-				blockGroup.transform.position = Vector3.Lerp(blockGroup.transform.position, (Vector3)blockGroupScript.m_initialPosition, step);
+				blockGroup.transform.position = Vector3.Lerp(blockGroup.transform.position, blockGroupScript.m_initialPosition, step);
 				
 				yield return new WaitForSeconds(0.01f);
 			}

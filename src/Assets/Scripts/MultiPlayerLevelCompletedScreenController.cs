@@ -10,7 +10,7 @@ public class MultiPlayerLevelCompletedScreenController : MonoBehaviour {
 		m_nGames++;
 		float myDuration = PlayerPrefs.GetFloat("MyDuration", 0);
 		float opponentDuration = PlayerPrefs.GetFloat("OpponentDuration", 0);
-		double roundedDuration = Math.Round((double) myDuration, 2);
+		double roundedDuration = Math.Round(myDuration, 2);
 		if(roundedDuration > 60)
 		{
 			int min = (int)(roundedDuration / 60);
@@ -19,7 +19,7 @@ public class MultiPlayerLevelCompletedScreenController : MonoBehaviour {
 		}
 		else
 		{
-			m_myScoreTM.text = "" + Math.Round((double) myDuration,2) + " Secs";
+			m_myScoreTM.text = "" + Math.Round(myDuration,2) + " Secs";
 		}
 		if (opponentDuration > 0) {
 			UpdateOpponentScore();
@@ -36,7 +36,7 @@ public class MultiPlayerLevelCompletedScreenController : MonoBehaviour {
 		PlayerPrefs.SetInt("hints", hints);
 		PlayerPrefs.Flush();
 	
-		GameObject freeHintsScreen = ((UnityEngine.GameObject)Instantiate(m_freeHintsScreenPrefab,m_freeHintsScreenPrefab.transform.position, m_freeHintsScreenPrefab.transform.rotation));
+		GameObject freeHintsScreen = (GameObject)Instantiate(m_freeHintsScreenPrefab,m_freeHintsScreenPrefab.transform.position, m_freeHintsScreenPrefab.transform.rotation);
 		FreeHintsEarnedScreenController freeHintsDisplayController = freeHintsScreen.GetComponent<FreeHintsEarnedScreenController>();
 		freeHintsDisplayController.m_totalNumberHintsTM.text = "Hints: " + hints;
 		freeHintsDisplayController.m_numberOfHintsEarnedTM.text = "1 free Hint";
@@ -48,7 +48,7 @@ public class MultiPlayerLevelCompletedScreenController : MonoBehaviour {
 	private void UpdateOpponentScore() {
 		float myDuration = PlayerPrefs.GetFloat("MyDuration", 0);
 		float opponentDuration = PlayerPrefs.GetFloat("OpponentDuration", 0);
-		double roundedDuration = Math.Round((double) opponentDuration, 2);
+		double roundedDuration = Math.Round(opponentDuration, 2);
 		if(roundedDuration > 60)
 		{
 			int min = (int)(roundedDuration / 60);
@@ -57,7 +57,7 @@ public class MultiPlayerLevelCompletedScreenController : MonoBehaviour {
 		}
 		else
 		{
-			m_opponentScoreTM.text = "" + Math.Round((double) opponentDuration,2) + " Secs";
+			m_opponentScoreTM.text = "" + Math.Round(opponentDuration,2) + " Secs";
 		}
 		m_bIntitalized = true;
 		if (myDuration < opponentDuration) {
