@@ -96,8 +96,8 @@ public class GameController : MonoBehaviour , LevelInfo {
 	public GameObject[] m_SpecialPrefabs;
 	public GameObject[] m_SpecialPrefabs2;
 
-	int [][]m_matrix = new int[8][];
-	int [][]m_tempMatrix = new int[8][];
+	int [][]m_matrix = new int[m_rows][];
+	int [][]m_tempMatrix = new int[m_rows][];
 	float m_blockSize = 0.48f;
 	
 	ArrayList m_reUseArray = new ArrayList();
@@ -559,7 +559,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 							int rowPos = Mathf.RoundToInt(row + localPos.y);
 							int colPos = Mathf.RoundToInt(col + localPos.x);
 							
-							m_matrix[rowPos][colPos] = 1;
+							m_matrix[rowPos][colPos] = (int)TMMemptyCellNumber.OCCUPIED;
 							
 						}
 					}
@@ -607,7 +607,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 						
 						for(int m = 0; m < m_rows; m++){
 							for(int n = 0; n < m_cols; n++){
-								pmat.m_matrix[m][n] = m_tempMatrix[m][n] == 1 ? m_tempMatrix[m][n] : m_matrix[m][n];
+								pmat.m_matrix[m][n] = m_tempMatrix[m][n] == (int)TMMemptyCellNumber.OCCUPIED ? m_tempMatrix[m][n] : m_matrix[m][n];
 							}
 						}
 						
@@ -701,7 +701,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 					}
 					else
 					{
-						m_tempMatrix[rowPos][colPos] = 1;
+						m_tempMatrix[rowPos][colPos] = (int)TMMemptyCellNumber.OCCUPIED;
 					}
 				}
 			}
@@ -732,7 +732,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 	{
 		for(int r = 0; r < m_rows; r++){
 			for(int c = 0; c < m_cols; c++){
-				if(m_matrix[r][c] == 1 && m_tempMatrix[r][c] == 1){
+				if(m_matrix[r][c] == (int)TMMemptyCellNumber.OCCUPIED && m_tempMatrix[r][c] == (int)TMMemptyCellNumber.OCCUPIED){
 					return true; 
 				}
 			}
@@ -874,7 +874,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 					Vector3 localPos = new Vector3(blocks[j].position.x -blockGroup.transform.position.x, blocks[j].position.y - blockGroup.transform.position.y, blocks[j].position.z); 
 					localPos.x = localPos.x/m_blockSize;
 					localPos.y = localPos.y/m_blockSize;
-					m_tempMatrix[4+(int)localPos.y][5+(int)localPos.x] = 1;
+					m_tempMatrix[4+(int)localPos.y][5+(int)localPos.x] = (int)TMMemptyCellNumber.OCCUPIED;
 				}
 			}
 			
@@ -954,7 +954,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 				Vector3 localPos = new Vector3(blocks[j].position.x -blockGroup.transform.position.x, blocks[j].position.y - blockGroup.transform.position.y, blocks[j].position.z); 
 				localPos.x = localPos.x/m_blockSize;
 				localPos.y = localPos.y/m_blockSize;
-				m_tempMatrix[4+(int)localPos.y][5+(int)localPos.x] = 1;
+				m_tempMatrix[4+(int)localPos.y][5+(int)localPos.x] = (int)TMMemptyCellNumber.OCCUPIED;
 			}
 		}
 		
@@ -967,9 +967,9 @@ public class GameController : MonoBehaviour , LevelInfo {
 			for(int j = 0; j < m_cols; j++){
 				
 				if(type == 1)
-					m_matrix[i][j] = 0;
+					m_matrix[i][j] = (int)TMMemptyCellNumber.EMPTY;
 				else if(type == 2)
-					m_tempMatrix[i][j] = 0;
+					m_tempMatrix[i][j] = (int)TMMemptyCellNumber.EMPTY;
 			}
 		}
 
