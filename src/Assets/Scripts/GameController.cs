@@ -905,9 +905,9 @@ public class GameController : MonoBehaviour , LevelInfo {
 				bool bInserted = false;
 				for(int j = 0; j < m_reUseArray.Count; j++){
 					
-					GameObject bg1 = (GameObject) m_reUseArray[j];
+					GameObject sortedBlockGroup = (GameObject) m_reUseArray[j];
 
-					if(bg.m_emptyEdges.Count > bg1.GetComponent<BlockGroup>().m_emptyEdges.Count){
+					if(bg.m_emptyEdges.Count > sortedBlockGroup.GetComponent<BlockGroup>().m_emptyEdges.Count){
 						{
 							bInserted = true;
 							m_reUseArray.Insert(j, blockGroup);
@@ -1218,8 +1218,8 @@ public class GameController : MonoBehaviour , LevelInfo {
 	{
 		if(m_bBlockTracking){
 			
-			Vector3 pos3 = Camera.main.ScreenToWorldPoint(position);
-			m_currentBlockGroup.transform.position = new Vector3(pos3.x + m_currentBlockGroupTouchDisplacement.x, pos3.y + m_currentBlockGroupTouchDisplacement.y, m_currentBlockGroup.transform.position.z);
+			Vector3 touchPos = Camera.main.ScreenToWorldPoint(position);
+			m_currentBlockGroup.transform.position = new Vector3(touchPos.x + m_currentBlockGroupTouchDisplacement.x, touchPos.y + m_currentBlockGroupTouchDisplacement.y, m_currentBlockGroup.transform.position.z);
 			
 		}
 	}
@@ -1271,32 +1271,32 @@ public class GameController : MonoBehaviour , LevelInfo {
 						
 							for(int i = 0; i < m_blockGroups.Count ; i++){
 								
-								GameObject blockGroup1 = (GameObject)m_blockGroups[i];
-								BlockGroup bg = blockGroup1.GetComponent<BlockGroup>();
+								GameObject blockGroup = (GameObject)m_blockGroups[i];
+								BlockGroup bg = blockGroup.GetComponent<BlockGroup>();
 								
-								if(blockGroup1.transform.position.y > 0){
+								if(blockGroup.transform.position.y > 0){
 									
-									Transform []blocks = blockGroup1.GetComponentsInChildren<Transform>();
+									Transform []blocks = blockGroup.GetComponentsInChildren<Transform>();
 									for(int j = 0; j < blocks.Length; j++){
 										
 										GameObject block = blocks[j].gameObject;
 										if(block.tag == "Block"){
 											
-											Vector3 hintPos = new Vector3(block.transform.position.x - blockGroup1.transform.position.x + bg.m_solutionPosition.x, 
-											                              block.transform.position.y - blockGroup1.transform.position.y + bg.m_solutionPosition.y, 
-											                              blockGroup1.transform.position.z);
+											Vector3 hintPos = new Vector3(block.transform.position.x - blockGroup.transform.position.x + bg.m_solutionPosition.x, 
+											                              block.transform.position.y - blockGroup.transform.position.y + bg.m_solutionPosition.y, 
+											                              blockGroup.transform.position.z);
 											
 											Vector3 hintScreenPos = Camera.main.WorldToScreenPoint(hintPos);
 											
 											Ray hintRay = Camera.main.ScreenPointToRay(hintScreenPos);
-											RaycastHit hit1 = new RaycastHit();
+											RaycastHit hintHit = new RaycastHit();
 
-											if(Physics.Raycast (hintRay, out hit1, 100)){
+											if(Physics.Raycast (hintRay, out hintHit, 100)){
 												
 												
-												if(hit1.transform.tag == "Block"){
+												if(hintHit.transform.tag == "Block"){
 												
-													GameObject hintBlockGroup = hit1.transform.parent.gameObject;
+													GameObject hintBlockGroup = hintHit.transform.parent.gameObject;
 														
 													StartCoroutine("MoveBlockToInitialPosition", hintBlockGroup);
 												}
@@ -1306,7 +1306,7 @@ public class GameController : MonoBehaviour , LevelInfo {
 										}
 									}
 									
-									StartCoroutine("ShowHintAnmimation", blockGroup1);
+									StartCoroutine("ShowHintAnmimation", blockGroup);
 									
 									m_bHintON = true;
 									break;
@@ -1330,14 +1330,14 @@ public class GameController : MonoBehaviour , LevelInfo {
 			
 			if(m_bBlockTracking){
 				
-				Vector3 screenCoordinates = Camera.main.ScreenToWorldPoint(new Vector3(Camera.main.pixelWidth, Camera.main.pixelHeight, 0.0f));
+				Vector3 screenTopRight = Camera.main.ScreenToWorldPoint(new Vector3(Camera.main.pixelWidth, Camera.main.pixelHeight, 0.0f));
 				
-				Vector3 screenCoordinates1 = Camera.main.ScreenToWorldPoint(new Vector3(0.0f, 0.0f, 0.0f));
+				Vector3 screenBottomLeft = Camera.main.ScreenToWorldPoint(new Vector3(0.0f, 0.0f, 0.0f));
 				
-				if(m_currentBlockGroup.transform.position.x < screenCoordinates1.x
-				    || m_currentBlockGroup.transform.position.x > screenCoordinates.x
-				    || m_currentBlockGroup.transform.position.y < screenCoordinates1.y
-				    || m_currentBlockGroup.transform.position.y > screenCoordinates.y
+				if(m_currentBlockGroup.transform.position.x < screenBottomLeft.x
+				    || m_currentBlockGroup.transform.position.x > screenTopRight.x
+				    || m_currentBlockGroup.transform.position.y < screenBottomLeft.y
+				    || m_currentBlockGroup.transform.position.y > screenTopRight.y
 					|| m_currentBlockGroup.transform.position.y > 3.22f
 				){
 					
@@ -1835,15 +1835,15 @@ public class GameController : MonoBehaviour , LevelInfo {
 		string []parameterStr = {"_"};
 		
 		
-		string [] data1 = data.Split(dataStr, System.StringSplitOptions.RemoveEmptyEntries);
+		string [] blockGroupsData = data.Split(dataStr, System.StringSplitOptions.RemoveEmptyEntries);
 		
 		int indx = 0;
 		
-		for(int i = 0; i < data1.Length; i++)
+		for(int i = 0; i < blockGroupsData.Length; i++)
 		{
-			string blockGRPdata = data1[i];
+			string blockGroupData = blockGroupsData[i];
 			
-			string [] parameters = blockGRPdata.Split(parameterStr, System.StringSplitOptions.RemoveEmptyEntries );
+			string [] parameters = blockGroupData.Split(parameterStr, System.StringSplitOptions.RemoveEmptyEntries );
 			
 			//Type
 			int tp = Convert.ToInt32(parameters[0]);
@@ -1876,18 +1876,18 @@ public class GameController : MonoBehaviour , LevelInfo {
 			Transform []childTransforms = instance.GetComponentsInChildren<Transform>();
 			for(int j = 0; j < childTransforms.Length; j++){
 				
-				GameObject block1 = childTransforms[j].gameObject;
+				GameObject childBlock = childTransforms[j].gameObject;
 				
-				if(block1.tag == "Block"){
+				if(childBlock.tag == "Block"){
 					
-					Vector3 emptyBlockRelativePosition = new Vector3(solutionPos.x + block1.transform.position.x - initialPos.x, 
-					                                                 solutionPos.y + block1.transform.position.y - initialPos.y,
+					Vector3 emptyBlockRelativePosition = new Vector3(solutionPos.x + childBlock.transform.position.x - initialPos.x, 
+					                                                 solutionPos.y + childBlock.transform.position.y - initialPos.y,
 					                                                 m_blockEmptyPrefab.transform.position.z);
 					
 					
-					GameObject instance1 = (GameObject)Instantiate(m_blockEmptyPrefab, emptyBlockRelativePosition, m_blockEmptyPrefab.transform.rotation);
+					GameObject emptyBlock = (GameObject)Instantiate(m_blockEmptyPrefab, emptyBlockRelativePosition, m_blockEmptyPrefab.transform.rotation);
 					
-					m_emptyBlocks.Add(instance1);
+					m_emptyBlocks.Add(emptyBlock);
 				}
 			}
 
